@@ -263,7 +263,7 @@ public class KBiEdnfo : IKBiEdnfo, IAppServer, IDisposable {
 		catch (TimeoutException e){
 			p_data_out = 0;
 			p_txtError = e.Message;
-			return 0;
+			return -1;
 		}
 		catch (Exception e){
 			throw new COMException(e.Message);
@@ -445,7 +445,7 @@ public class KBiEdnfo : IKBiEdnfo, IAppServer, IDisposable {
 		Set_Appserver(g_valueA,g_valueB);
 		// Replays the last login input, because the service contract is session-required and a new
 		// channel starts a new session. A nonzero result becomes a COM error carrying the server
-		// text. A timeout inside ProgramLogin returns 0, so it passes here as a success.
+		// text. A timeout inside ProgramLogin returns -1, so it fails here too.
 		if(ProgramLogin(g_data_in,out g_data_out,out g_Txterror) != 0)
 		{
 			throw new COMException(g_Txterror);

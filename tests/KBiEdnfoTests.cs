@@ -4,28 +4,53 @@ using System.Net;
 using System.Net.Sockets;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
+using System.Threading;
 using KBiEdnfoBD;
+using KBiEdnfoBD.ServiceReference;
 using KBiEdnfoServer;
 using Xunit;
+
+/// The stand-in server, but its login answers after the client's one-minute send timeout.
+[ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession)]
+public class ServidorLento : KBiEdnfoServidor, IKBiEdnfoWCF {
+	int IKBiEdnfoWCF.ProgramLogin(object[] pDataIN, out object[] pDataOUT, out string pStError) {
+		Thread.Sleep(TimeSpan.FromSeconds(65));
+		return ProgramLogin(pDataIN, out pDataOUT, out pStError);
+	}
+}
 
 /// Hosts the stand-in server in-process on a free port and keeps what it prints.
 public class Servidor : IDisposable {
 	public readonly string Direccion;
+	public readonly string DireccionLenta;
 	public readonly StringWriter Registro = new StringWriter();
 	private readonly ServiceHost host;
+	private readonly ServiceHost hostLento;
 
-	public Servidor() {
+	private static int PuertoLibre() {
 		var libre = new TcpListener(IPAddress.Loopback, 0);
 		libre.Start();
 		int puerto = ((IPEndPoint)libre.LocalEndpoint).Port;
 		libre.Stop();
+		return puerto;
+	}
+
+	public Servidor() {
+		int puerto = PuertoLibre();
 		Console.SetOut(TextWriter.Synchronized(Registro));
 		host = KBiEdnfoServidor.Abrir(puerto);
 		Direccion = "localhost:" + puerto;
+		puerto = PuertoLibre();
+		hostLento = new ServiceHost(typeof(ServidorLento));
+		hostLento.AddServiceEndpoint(typeof(IKBiEdnfoWCF), new NetTcpBinding(SecurityMode.None),
+			"net.tcp://localhost:" + puerto + "/KBiEdnfoWCF");
+		hostLento.Open();
+		DireccionLenta = "localhost:" + puerto;
 	}
 
 	public void Dispose() {
 		host.Close();
+		hostLento.Abort();
 	}
 }
 
@@ -60,6 +85,11 @@ public class KBiEdnfoTests : IClassFixture<Servidor>, IDisposable {
 		Assert.Equal("Falta el usuario en pDataIN[0]", error);
 		Assert.Equal(0, cliente.ProgramLogin(new object[] { "ana", "clave" }, out datos, out error));
 		Assert.Equal(new object[] { "ana", "clave" }, (object[])datos);
+		// A login that times out is no success.
+		using (var lento = new KBiEdnfo()) {
+			lento.Set_Appserver(servidor.DireccionLenta, "KBiEdnfoWCF");
+			Assert.NotEqual(0, lento.ProgramLogin(new object[] { "ana" }, out datos, out error));
+		}
 	}
 
 	[Fact]
