@@ -441,7 +441,7 @@ public class KBiEdnfo : IKBiEdnfo, IAppServer, IDisposable {
 	private void InicializaServer()
 	{
 		// Rebuilds the channel from the values kept by the last Set_Appserver call. The old
-		// channel is replaced without being closed or aborted.
+		// channel is aborted there.
 		Set_Appserver(g_valueA,g_valueB);
 		// Replays the last login input, because the service contract is session-required and a new
 		// channel starts a new session. A nonzero result becomes a COM error carrying the server
@@ -457,7 +457,11 @@ public class KBiEdnfo : IKBiEdnfo, IAppServer, IDisposable {
 	{
 		g_valueA = valueA;
 		g_valueB = valueB;
-		// Each call creates a new wrapper and channel. The previous channel is not closed here.
+		// Each call creates a new wrapper and channel. The previous channel is aborted, as it may
+		// be faulted.
+		if (com != null) {
+			((IClientChannel)com).Abort();
+		}
 		var wrapperWCF = new ServiceWrapper<IKBiEdnfoWCF>(valueA, valueB);
 		com = wrapperWCF.Channel;
 	}
