@@ -11,7 +11,6 @@ using KBiEdnfoServer;
 using Xunit;
 
 /// The stand-in server, but its login answers after the client's one-minute send timeout.
-[ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession)]
 public class ServidorLento : KBiEdnfoServidor, IKBiEdnfoWCF {
 	int IKBiEdnfoWCF.ProgramLogin(object[] pDataIN, out object[] pDataOUT, out string pStError) {
 		Thread.Sleep(TimeSpan.FromSeconds(65));
@@ -41,10 +40,7 @@ public class Servidor : IDisposable {
 		host = KBiEdnfoServidor.Abrir(puerto);
 		Direccion = "localhost:" + puerto;
 		puerto = PuertoLibre();
-		hostLento = new ServiceHost(typeof(ServidorLento));
-		hostLento.AddServiceEndpoint(typeof(IKBiEdnfoWCF), new NetTcpBinding(SecurityMode.None),
-			"net.tcp://localhost:" + puerto + "/KBiEdnfoWCF");
-		hostLento.Open();
+		hostLento = KBiEdnfoServidor.Abrir(puerto, typeof(ServidorLento));
 		DireccionLenta = "localhost:" + puerto;
 	}
 

@@ -18,8 +18,8 @@ public class KBiEdnfoServidor : IKBiEdnfoWCF {
 		Thread.Sleep(Timeout.Infinite);
 	}
 
-	public static ServiceHost Abrir(int puerto) {
-		var host = new ServiceHost(typeof(KBiEdnfoServidor));
+	public static ServiceHost Abrir(int puerto, Type servicio = null) {
+		var host = new ServiceHost(servicio ?? typeof(KBiEdnfoServidor));
 		host.AddServiceEndpoint(typeof(IKBiEdnfoWCF), new NetTcpBinding(SecurityMode.None),
 			"net.tcp://localhost:" + puerto + "/KBiEdnfoWCF");
 		host.Open();
