@@ -13,7 +13,7 @@ public class KBiEdnfo : IKBiEdnfo, IAppServer, IDisposable {
 	/// <summary>
 	/// Null until Set_Appserver runs, so Set_Appserver must be called before any service method.
 	/// </summary>
-	private IKBiEdnfoWCF com;
+	private IKBiEdnfoWCF canal;
 	/// <summary>
 	/// Last login input, replayed on reconnect.
 	/// </summary>
@@ -37,7 +37,7 @@ public class KBiEdnfo : IKBiEdnfo, IAppServer, IDisposable {
 		ref object OwnerData){
 		
 		try {
-			object Result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+			object Result = canal.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
 			// A null result is returned as DBNull so the COM caller receives an empty Variant
 			// rather than a null reference.
 			if (Result == null) {
@@ -54,7 +54,7 @@ public class KBiEdnfo : IKBiEdnfo, IAppServer, IDisposable {
 			// and an exception from the retry leaves this method unwrapped because it is thrown
 			// inside a catch.
 			InicializaServer();
-			object Result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+			object Result = canal.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
 			if (Result == null) {
 				return DBNull.Value;
 			}
@@ -96,7 +96,7 @@ public class KBiEdnfo : IKBiEdnfo, IAppServer, IDisposable {
 		}
 		
 		try	{
-			object res = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref pParams, ref OwnerData);
+			object res = canal.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref pParams, ref OwnerData);
 			// Params is always reset to "" after a successful call, and the server's returned
 			// parameter array is not copied back to the caller.
 			Params = "";
@@ -108,7 +108,7 @@ public class KBiEdnfo : IKBiEdnfo, IAppServer, IDisposable {
 		catch (CommunicationException){
 			// Retries once with the same wrapped pParams after a fresh session and login.
 			InicializaServer();
-			object res = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref pParams, ref OwnerData);
+			object res = canal.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref pParams, ref OwnerData);
 			Params = "";
 			return res;
 		}
@@ -134,7 +134,7 @@ public class KBiEdnfo : IKBiEdnfo, IAppServer, IDisposable {
 		}
 		
 		try {
-			return	com.AS_DataRequest(ProviderName, pParams);
+			return	canal.AS_DataRequest(ProviderName, pParams);
 		}
 		catch (FaultException e) {
 			throw new COMException(e.Message);
@@ -143,7 +143,7 @@ public class KBiEdnfo : IKBiEdnfo, IAppServer, IDisposable {
 			// Retries once after reconnecting. An exception from the retry is not converted to a
 			// COMException.
 			InicializaServer();
-			return com.AS_DataRequest(ProviderName, pParams);
+			return canal.AS_DataRequest(ProviderName, pParams);
 		}
 		catch (TimeoutException e) {
 			throw new COMException(e.GetType().FullName + Message);
@@ -157,7 +157,7 @@ public class KBiEdnfo : IKBiEdnfo, IAppServer, IDisposable {
 	///GetProviderNames
 	public object AS_GetProviderNames (){
 		try {
-			return com.AS_GetProviderNames();
+			return canal.AS_GetProviderNames();
 		}
 		catch (FaultException e) {
 			throw new COMException(e.Message);
@@ -165,7 +165,7 @@ public class KBiEdnfo : IKBiEdnfo, IAppServer, IDisposable {
 		catch (CommunicationException) {
 			// Retries once after reconnecting.
 			InicializaServer();
-			return com.AS_GetProviderNames();
+			return canal.AS_GetProviderNames();
 		}
 		catch (TimeoutException e) {
 			throw new COMException(e.GetType().FullName + Message);
@@ -178,7 +178,7 @@ public class KBiEdnfo : IKBiEdnfo, IAppServer, IDisposable {
 	//GetParams
 	public object AS_GetParams (String ProviderName, ref object OwnerData) {
 		try {
-			return com.AS_GetParams(ProviderName, ref OwnerData);
+			return canal.AS_GetParams(ProviderName, ref OwnerData);
 		}
 		catch (FaultException e) {
 			throw new COMException(e.Message);
@@ -186,7 +186,7 @@ public class KBiEdnfo : IKBiEdnfo, IAppServer, IDisposable {
 		catch (CommunicationException) {
 			// Retries once after reconnecting.
 			InicializaServer();
-			return com.AS_GetParams(ProviderName, ref OwnerData);
+			return canal.AS_GetParams(ProviderName, ref OwnerData);
 		}
 		catch (TimeoutException e) {
 			throw new COMException(e.GetType().FullName + Message);
@@ -199,7 +199,7 @@ public class KBiEdnfo : IKBiEdnfo, IAppServer, IDisposable {
 	//RowRequest
 	public object AS_RowRequest (String ProviderName, object Row, int RequestType, ref object OwnerData) {
 		try {
-			return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
+			return canal.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
 		}
 		catch (FaultException e) {
 			throw new COMException(e.Message);
@@ -207,7 +207,7 @@ public class KBiEdnfo : IKBiEdnfo, IAppServer, IDisposable {
 		catch (CommunicationException) {
 			// Retries once after reconnecting.
 			InicializaServer();
-			return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
+			return canal.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
 		}
 		catch (TimeoutException e) {
 			throw new COMException(e.GetType().FullName + Message);
@@ -220,7 +220,7 @@ public class KBiEdnfo : IKBiEdnfo, IAppServer, IDisposable {
 	//Execute
 	public void AS_Execute (String ProviderName, String CommandText, ref object Params, ref object OwnerData) {
 		try {
-			com.AS_Execute(ProviderName, CommandText, ref Params, ref OwnerData);
+			canal.AS_Execute(ProviderName, CommandText, ref Params, ref OwnerData);
 		}
 		catch (FaultException e) {
 			throw new COMException(e.Message);
@@ -245,7 +245,7 @@ public class KBiEdnfo : IKBiEdnfo, IAppServer, IDisposable {
 			g_data_in = p_data_in;
 			object[] values = (object[])p_data_in;
 			object[] pDataOUT;
-			int resultado = com.ProgramLogin(values, out pDataOUT, out p_txtError);
+			int resultado = canal.ProgramLogin(values, out pDataOUT, out p_txtError);
 			p_data_out = pDataOUT;
 			return resultado;
 		}
@@ -253,7 +253,7 @@ public class KBiEdnfo : IKBiEdnfo, IAppServer, IDisposable {
 			throw new COMException(e.Message);
 		}
 		catch (CommunicationException e){
-			if (((IClientChannel)com).State != CommunicationState.Opened){
+			if (((IClientChannel)canal).State != CommunicationState.Opened){
 				throw new COMException(e.Message);
 			}
 			else{
@@ -284,7 +284,7 @@ public class KBiEdnfo : IKBiEdnfo, IAppServer, IDisposable {
 
 		try{
 			object[] temp;
-			int resultado = com.Generic(pParams, out temp);
+			int resultado = canal.Generic(pParams, out temp);
 			pDataOUT = temp;
 			return resultado;
 		}
@@ -305,7 +305,7 @@ public class KBiEdnfo : IKBiEdnfo, IAppServer, IDisposable {
 	///BuscarFechaServidor
 	public DateTime BuscarFechaServidor() {
 		try {
-			return com.BuscarFechaServidor();
+			return canal.BuscarFechaServidor();
 		}
 		catch (FaultException e){
 			throw new COMException(e.Message);
@@ -326,7 +326,7 @@ public class KBiEdnfo : IKBiEdnfo, IAppServer, IDisposable {
 	///ActualizarSalidas
 	public void ActualizarSalidas(string pStCodProg) {
 		try {
-			com.ActualizarSalidas(pStCodProg);
+			canal.ActualizarSalidas(pStCodProg);
 		}
 		catch (FaultException e){
 			throw new COMException(e.Message);
@@ -347,7 +347,7 @@ public class KBiEdnfo : IKBiEdnfo, IAppServer, IDisposable {
 		try {
 			object[] parPrograma = (object[])pArrPrograma;
 			object[] resultado;
-			com.BuscarPathProgramaArreglo(parPrograma, pStParams, pStTipUsua, pStCodUsua, out resultado);
+			canal.BuscarPathProgramaArreglo(parPrograma, pStParams, pStTipUsua, pStCodUsua, out resultado);
 			pDataOUT = resultado;
 		}
 		catch (FaultException e){
@@ -370,7 +370,7 @@ public class KBiEdnfo : IKBiEdnfo, IAppServer, IDisposable {
 			// The input must be an object[]. A different type raises InvalidCastException, which
 			// is reported as a COM error.
 			object[] pParams = (object[])pDataIN;
-			int resultado = com.GenerarRMT(pParams);
+			int resultado = canal.GenerarRMT(pParams);
 			return resultado;
 		}
 		catch (FaultException e){
@@ -394,7 +394,7 @@ public class KBiEdnfo : IKBiEdnfo, IAppServer, IDisposable {
 	public void AsignaEmpresa(object pDataIN) {
 		try	{
 			object[] pParams = (object[])pDataIN;
-			com.AsignaEmpresa(pParams);
+			canal.AsignaEmpresa(pParams);
 		}
 		catch (FaultException e){
 			throw new COMException(e.Message);
@@ -417,7 +417,7 @@ public class KBiEdnfo : IKBiEdnfo, IAppServer, IDisposable {
 		try	{
 			object[] pParams = (object[])pDataIN;
 			object[] varTemporal;
-			int resultado = com.EjecutarSQL(pParams, out varTemporal, out pStError);
+			int resultado = canal.EjecutarSQL(pParams, out varTemporal, out pStError);
 			pDataOUT = varTemporal;
 			return resultado;
 		}
@@ -459,26 +459,26 @@ public class KBiEdnfo : IKBiEdnfo, IAppServer, IDisposable {
 		g_valueB = valueB;
 		// Each call creates a new wrapper and channel. The previous channel is aborted, as it may
 		// be faulted.
-		if (com != null) {
-			((IClientChannel)com).Abort();
+		if (canal != null) {
+			((IClientChannel)canal).Abort();
 		}
 		var wrapperWCF = new ServiceWrapper<IKBiEdnfoWCF>(valueA, valueB);
-		com = wrapperWCF.Channel;
+		canal = wrapperWCF.Channel;
 	}
 
 	private void OnChannelFaulted(object sender, EventArgs e){
 	}
 
 	public void Dispose(){
-		if (com != null) {
+		if (canal != null) {
 			// A faulted channel is aborted because Close on a faulted channel throws. Any other
 			// state is closed normally.
-			if (((IClientChannel)com).State == CommunicationState.Faulted) {
-				((IClientChannel)com).Abort();
+			if (((IClientChannel)canal).State == CommunicationState.Faulted) {
+				((IClientChannel)canal).Abort();
 			}
 			else
 			{
-				((ICommunicationObject)((IClientChannel)com)).Close();
+				((ICommunicationObject)((IClientChannel)canal)).Close();
 			}
 		}
 	}
@@ -489,7 +489,7 @@ public class KBiEdnfo : IKBiEdnfo, IAppServer, IDisposable {
 			object[] pParametros = (object[])pDataIn;
 			// The output array is copied into the COM out parameter after the call.
 			object[] varTemporal;
-			int resultado = com.Divipol(pParametros, out varTemporal, out pStError);
+			int resultado = canal.Divipol(pParametros, out varTemporal, out pStError);
 			pDataOut = varTemporal;
 			return resultado;
 		}
