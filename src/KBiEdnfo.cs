@@ -27,7 +27,7 @@ public class KBiEdnfo : IKBiEdnfo, IAppServer, IDisposable {
 	private string g_valueB;
 	
 	//Mensaje de tiempo de inactividad superado
-	private string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
+	private string MensajeInactividad = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
 	
 	public KBiEdnfo() {
 	}
@@ -62,7 +62,7 @@ public class KBiEdnfo : IKBiEdnfo, IAppServer, IDisposable {
 		}
 		catch (TimeoutException e) {
 			// Timeouts are reported with the inactivity message rather than the exception text.
-			throw new COMException(e.GetType().FullName + "  " + Message);
+			throw new COMException(e.GetType().FullName + "  " + MensajeInactividad);
 		}
 		catch (Exception e) {
 			throw new COMException(e.GetType().FullName + e.Message);
@@ -113,7 +113,7 @@ public class KBiEdnfo : IKBiEdnfo, IAppServer, IDisposable {
 			return res;
 		}
 		catch (TimeoutException e) {
-			throw new COMException(e.GetType().FullName + Message);
+			throw new COMException(e.GetType().FullName + MensajeInactividad);
 		}
 		catch (Exception e) {
 			throw new COMException(e.GetType().FullName + e.Message);
@@ -146,7 +146,7 @@ public class KBiEdnfo : IKBiEdnfo, IAppServer, IDisposable {
 			return canal.AS_DataRequest(ProviderName, pParams);
 		}
 		catch (TimeoutException e) {
-			throw new COMException(e.GetType().FullName + Message);
+			throw new COMException(e.GetType().FullName + MensajeInactividad);
 		}
 		catch (Exception e) {
 			throw new COMException(e.GetType().FullName + e.Message);
@@ -168,7 +168,7 @@ public class KBiEdnfo : IKBiEdnfo, IAppServer, IDisposable {
 			return canal.AS_GetProviderNames();
 		}
 		catch (TimeoutException e) {
-			throw new COMException(e.GetType().FullName + Message);
+			throw new COMException(e.GetType().FullName + MensajeInactividad);
 		}
 		catch (Exception e) {
 			throw new COMException(e.GetType().FullName + e.Message);
@@ -189,7 +189,7 @@ public class KBiEdnfo : IKBiEdnfo, IAppServer, IDisposable {
 			return canal.AS_GetParams(ProviderName, ref OwnerData);
 		}
 		catch (TimeoutException e) {
-			throw new COMException(e.GetType().FullName + Message);
+			throw new COMException(e.GetType().FullName + MensajeInactividad);
 		}
 		catch (Exception e) {
 			throw new COMException(e.GetType().FullName + e.Message);
@@ -210,7 +210,7 @@ public class KBiEdnfo : IKBiEdnfo, IAppServer, IDisposable {
 			return canal.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
 		}
 		catch (TimeoutException e) {
-			throw new COMException(e.GetType().FullName + Message);
+			throw new COMException(e.GetType().FullName + MensajeInactividad);
 		}
 		catch (Exception e) {
 			throw new COMException(e.GetType().FullName + e.Message);
@@ -229,7 +229,7 @@ public class KBiEdnfo : IKBiEdnfo, IAppServer, IDisposable {
 			throw new COMException(e.Message);
 		}
 		catch (TimeoutException e) {
-			throw new COMException(e.GetType().FullName + Message);
+			throw new COMException(e.GetType().FullName + MensajeInactividad);
 		}
 		catch (Exception e) {
 			throw new COMException(e.GetType().FullName + e.Message);
@@ -292,10 +292,10 @@ public class KBiEdnfo : IKBiEdnfo, IAppServer, IDisposable {
 			throw new COMException(e.Message);
 		}
 		catch (CommunicationException e){
-			throw new COMException(e.GetType().FullName + Message);
+			throw new COMException(e.GetType().FullName + MensajeInactividad);
 		}
 		catch (TimeoutException e) {
-			throw new COMException(e.GetType().FullName + Message);
+			throw new COMException(e.GetType().FullName + MensajeInactividad);
 		}
 		catch (Exception e){
 			throw new COMException(e.GetType().FullName + e.Message);
@@ -313,10 +313,10 @@ public class KBiEdnfo : IKBiEdnfo, IAppServer, IDisposable {
 		catch (CommunicationException e){
 			// This method does not reconnect. A dropped connection is reported with the inactivity
 			// message.
-			throw new COMException(e.GetType().FullName + "  " + Message);
+			throw new COMException(e.GetType().FullName + "  " + MensajeInactividad);
 		}
 		catch (TimeoutException e) {
-			throw new COMException(e.GetType().FullName + "  " + Message);
+			throw new COMException(e.GetType().FullName + "  " + MensajeInactividad);
 		}
 		catch (Exception e){
 			throw new COMException(e.GetType().FullName + "  " + e.Message);
@@ -332,10 +332,10 @@ public class KBiEdnfo : IKBiEdnfo, IAppServer, IDisposable {
 			throw new COMException(e.Message);
 		}
 		catch (CommunicationException e){
-			throw new COMException(e.GetType().FullName + "  " + Message);
+			throw new COMException(e.GetType().FullName + "  " + MensajeInactividad);
 		}
 		catch (TimeoutException e) {
-			throw new COMException(e.GetType().FullName + "  " + Message);
+			throw new COMException(e.GetType().FullName + "  " + MensajeInactividad);
 		}
 		catch (Exception e){
 			throw new COMException(e.GetType().FullName + "  " + e.Message);
@@ -354,10 +354,10 @@ public class KBiEdnfo : IKBiEdnfo, IAppServer, IDisposable {
 			throw new COMException(e.Message);
 		}
 		catch (CommunicationException e){
-			throw new COMException(e.GetType().FullName + "  " + Message);
+			throw new COMException(e.GetType().FullName + "  " + MensajeInactividad);
 		}
 		catch (TimeoutException e) {
-			throw new COMException(e.GetType().FullName + "  " + Message);
+			throw new COMException(e.GetType().FullName + "  " + MensajeInactividad);
 		}
 		catch (Exception e){
 			throw new COMException(e.GetType().FullName + "  " + e.Message);
@@ -377,10 +377,10 @@ public class KBiEdnfo : IKBiEdnfo, IAppServer, IDisposable {
 			throw new COMException(e.Message);
 		}
 		catch (CommunicationException e){
-			throw new COMException(e.GetType().FullName + "  " + Message);
+			throw new COMException(e.GetType().FullName + "  " + MensajeInactividad);
 		}
 		catch (TimeoutException e) {
-			throw new COMException(e.GetType().FullName + "  " + Message);
+			throw new COMException(e.GetType().FullName + "  " + MensajeInactividad);
 		}
 		catch (Exception e){
 			throw new COMException(e.GetType().FullName + "  " + e.Message);
@@ -400,10 +400,10 @@ public class KBiEdnfo : IKBiEdnfo, IAppServer, IDisposable {
 			throw new COMException(e.Message);
 		}
 		catch (CommunicationException e){
-			throw new COMException(e.GetType().FullName + "  " + Message);
+			throw new COMException(e.GetType().FullName + "  " + MensajeInactividad);
 		}
 		catch (TimeoutException e) {
-			throw new COMException(e.GetType().FullName + "  " + Message);
+			throw new COMException(e.GetType().FullName + "  " + MensajeInactividad);
 		}
 		catch (Exception e){
 			throw new COMException(e.GetType().FullName + "  " + e.Message);
@@ -425,10 +425,10 @@ public class KBiEdnfo : IKBiEdnfo, IAppServer, IDisposable {
 			throw new COMException(e.Message);
 		}
 		catch (CommunicationException e){
-			throw new COMException(e.GetType().FullName + "  " + Message);
+			throw new COMException(e.GetType().FullName + "  " + MensajeInactividad);
 		}
 		catch (TimeoutException e) {
-			throw new COMException(e.GetType().FullName + "  " + Message);
+			throw new COMException(e.GetType().FullName + "  " + MensajeInactividad);
 		}
 		catch (Exception e){
 			throw new COMException(e.GetType().FullName + "  " + e.Message);
@@ -497,10 +497,10 @@ public class KBiEdnfo : IKBiEdnfo, IAppServer, IDisposable {
 			throw new COMException(e.Message);
 		}
 		catch (CommunicationException e){
-			throw new COMException(e.GetType().FullName + "  " + Message);
+			throw new COMException(e.GetType().FullName + "  " + MensajeInactividad);
 		}
 		catch (TimeoutException e) {
-			throw new COMException(e.GetType().FullName + "  " + Message);
+			throw new COMException(e.GetType().FullName + "  " + MensajeInactividad);
 		}
 		catch (Exception e){
 			throw new COMException(e.GetType().FullName + "  " + e.Message);
