@@ -243,9 +243,8 @@ public class KBiEdnfo : IKBiEdnfo, IAppServer, IDisposable {
 			// Kept before the call so InicializaServer can repeat this exact login after a
 			// reconnect.
 			g_data_in = p_data_in;
-			object[] values = (object[])p_data_in;
 			object[] pDataOUT;
-			int resultado = canal.ProgramLogin(values, out pDataOUT, out p_txtError);
+			int resultado = canal.ProgramLogin((object[])p_data_in, out pDataOUT, out p_txtError);
 			p_data_out = pDataOUT;
 			return resultado;
 		}
@@ -345,9 +344,8 @@ public class KBiEdnfo : IKBiEdnfo, IAppServer, IDisposable {
 	///BuscarPathProgramaArreglo
 	public void BuscarPathProgramaArreglo(object pArrPrograma, string pStParams, string pStTipUsua, string pStCodUsua, out object pDataOUT) {
 		try {
-			object[] parPrograma = (object[])pArrPrograma;
 			object[] resultado;
-			canal.BuscarPathProgramaArreglo(parPrograma, pStParams, pStTipUsua, pStCodUsua, out resultado);
+			canal.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out resultado);
 			pDataOUT = resultado;
 		}
 		catch (FaultException e){
@@ -369,9 +367,7 @@ public class KBiEdnfo : IKBiEdnfo, IAppServer, IDisposable {
 		try {
 			// The input must be an object[]. A different type raises InvalidCastException, which
 			// is reported as a COM error.
-			object[] pParams = (object[])pDataIN;
-			int resultado = canal.GenerarRMT(pParams);
-			return resultado;
+			return canal.GenerarRMT((object[])pDataIN);
 		}
 		catch (FaultException e){
 			throw new COMException(e.Message);
@@ -393,8 +389,7 @@ public class KBiEdnfo : IKBiEdnfo, IAppServer, IDisposable {
 	///AsignaEmpresa
 	public void AsignaEmpresa(object pDataIN) {
 		try	{
-			object[] pParams = (object[])pDataIN;
-			canal.AsignaEmpresa(pParams);
+			canal.AsignaEmpresa((object[])pDataIN);
 		}
 		catch (FaultException e){
 			throw new COMException(e.Message);
@@ -415,9 +410,8 @@ public class KBiEdnfo : IKBiEdnfo, IAppServer, IDisposable {
 	///EjecutarSQL
 	public Int32 EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError) {
 		try	{
-			object[] pParams = (object[])pDataIN;
 			object[] varTemporal;
-			int resultado = canal.EjecutarSQL(pParams, out varTemporal, out pStError);
+			int resultado = canal.EjecutarSQL((object[])pDataIN, out varTemporal, out pStError);
 			pDataOUT = varTemporal;
 			return resultado;
 		}
@@ -462,8 +456,7 @@ public class KBiEdnfo : IKBiEdnfo, IAppServer, IDisposable {
 		if (canal != null) {
 			((IClientChannel)canal).Abort();
 		}
-		var wrapperWCF = new ServiceWrapper<IKBiEdnfoWCF>(valueA, valueB);
-		canal = wrapperWCF.Channel;
+		canal = new ServiceWrapper<IKBiEdnfoWCF>(valueA, valueB).Channel;
 	}
 
 	private void OnChannelFaulted(object sender, EventArgs e){
@@ -478,7 +471,7 @@ public class KBiEdnfo : IKBiEdnfo, IAppServer, IDisposable {
 			}
 			else
 			{
-				((ICommunicationObject)((IClientChannel)canal)).Close();
+				((IClientChannel)canal).Close();
 			}
 		}
 	}
@@ -486,10 +479,9 @@ public class KBiEdnfo : IKBiEdnfo, IAppServer, IDisposable {
 	///Divipol
 	public Int32 Divipol(object pDataIn, out object pDataOut, out string pStError) {
 		try	{
-			object[] pParametros = (object[])pDataIn;
 			// The output array is copied into the COM out parameter after the call.
 			object[] varTemporal;
-			int resultado = canal.Divipol(pParametros, out varTemporal, out pStError);
+			int resultado = canal.Divipol((object[])pDataIn, out varTemporal, out pStError);
 			pDataOut = varTemporal;
 			return resultado;
 		}
