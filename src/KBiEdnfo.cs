@@ -381,9 +381,6 @@ public class KBiEdnfo : IKBiEdnfo, IAppServer, IDisposable {
 		catch (Exception e){
 			throw new COMException(e.GetType().FullName + "  " + e.Message);
 		}
-		finally
-		{
-		}
 	}
 
 	///AsignaEmpresa
@@ -402,8 +399,6 @@ public class KBiEdnfo : IKBiEdnfo, IAppServer, IDisposable {
 		}
 		catch (Exception e){
 			throw new COMException(e.GetType().FullName + "  " + e.Message);
-		}
-		finally{
 		}
 	}
 
@@ -426,8 +421,6 @@ public class KBiEdnfo : IKBiEdnfo, IAppServer, IDisposable {
 		}
 		catch (Exception e){
 			throw new COMException(e.GetType().FullName + "  " + e.Message);
-		}
-		finally{
 		}
 	}
 	
