@@ -269,7 +269,7 @@ public class KBiEdnfo : IKBiEdnfo, IAppServer, IDisposable {
 		}
 	}
 	
-	///Generico fase 4
+	///Generico
 	public Int32 Generic(object pDataIN, out object pDataOUT) {
 		object[] pParams;
 		// DBNull becomes a one-element array holding "". Any other input must be an object[].
